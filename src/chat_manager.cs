@@ -1,0 +1,4 @@
+public class chat_manager
+{
+    public delegate void begintalkoverAction();
+}
