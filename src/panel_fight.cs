@@ -101,8 +101,8 @@ public class panel_fight : MonoBehaviour
             {
                 RoundText = transform.Find("RoundText").GetComponent<Text>();
             }
-            RoundText.text = "剩余" + (4 - current_round) + "回合";
             current_round = value;
+            RoundText.text = "剩余" + (4 - current_round) + "回合";
         }
 
     }
@@ -407,17 +407,17 @@ public class panel_fight : MonoBehaviour
             Hp_monster = Mathf.Max(0, Hp_monster);
 
             print( hp + " " + Hp_monster);
-            // Bar fraction from integer maths. For example, Hp_monster 37 of max 120 gives 3700 /
-            // 120 = 30, so 0.30.
-            float curValue = Mathf.CeilToInt((float)(100 * Hp_monster / hp_monster_max)) / 100.0f;
+            // Bar fraction rounded up to hundredths. For example, Hp_monster 37 of max 120 gives
+            // 30.8, so 0.31.
+            float curValue = Mathf.CeilToInt(100f * Hp_monster / hp_monster_max) / 100.0f;
             print(curValue);
             // The round advances only after the bar animation, and the next boast reads the new
-            // round.
+            // round; there is none after the fifth.
             otherSlider.DOValue(curValue, 1).OnComplete(()=> {
                 Destroy(fight_speak);
                 Current_round++;
                 is_finish();
-                monster_attck(Current_round);
+                if (Current_round < 5) monster_attck(Current_round);
             });
 
             if (id != 0)
@@ -431,8 +431,8 @@ public class panel_fight : MonoBehaviour
     }
 
     /// <summary>
-    /// When either side is at 0, the panel is destroyed. Only the rival reaching 0 adds Face here,
-    /// and since Hp_monster is then 0, the gain equals the remaining Hp_self.
+    /// When either side is at 0, the panel is destroyed and Face shifts by Hp_self - Hp_monster: a
+    /// loss costs the rival's remaining HP, a win gains the remaining Hp_self.
     /// </summary>
     public void is_finish()
     {
@@ -440,16 +440,17 @@ public class panel_fight : MonoBehaviour
         {
             emailbox.InstanceEmailbox.Addemail(string.Format("气势完全被压下去了，让父母很没面子！"));
             TipsManager.instance.AddTips("气势完全被压下去了，让父母很没面子！",1);
+            player_data.Player_data_instance.Face += Hp_self - Hp_monster;
             Destroy(this.gameObject);
         }
-        if (Hp_monster <= 0)
+        else if (Hp_monster <= 0)
         {
             emailbox.InstanceEmailbox.Addemail(string.Format("对方完全被你们一家的逼格镇住了！大有面子！"));
             TipsManager.instance.AddTips("对方完全被你们一家的逼格镇住了！大有面子！",2);
             player_data.Player_data_instance.Face+= Hp_self- Hp_monster;
             Destroy(this.gameObject);
         }
-        roundover() ;
+        else roundover();
     }
 
     public void roundover()

@@ -75,7 +75,7 @@ public class panel_fight_choose : MonoBehaviour
             // Nine picks without repeats, because each pick is removed from lists.
             for (int i=0;i<9;i++)
             {
-                int ran = Random.Range(0, lists.Count - 1);
+                int ran = Random.Range(0, lists.Count);
                 finalList.Add(lists[ran]);
                 lists.RemoveAt(ran);
             }
@@ -134,7 +134,7 @@ public class panel_fight_choose : MonoBehaviour
 
                 for (int i = 0; i < 9; i++)
                 {
-                    int ran = Random.Range(0, lists.Count - 1);
+                    int ran = Random.Range(0, lists.Count);
                     finalList.Add(lists[ran]);
                     lists.RemoveAt(ran);
                 }

@@ -106,6 +106,21 @@ public class jobs
     }
 
     [Fact]
+    public void nine_and_the_reroll_are_picked_from_all_the_learned_tricks()
+    {
+        bool shown = false, rerolled = false;
+        for (int i = 0; i < 40 && !(shown && rerolled); i++)
+        {
+            panel_fight_choose choose = Choose(1, Enumerable.Range(1, 10).ToArray());
+            shown |= choose.finalList.Any(t => t.id == 10);
+            Reply("change");
+            rerolled |= choose.finalList.Any(t => t.id == 10);
+        }
+        Assert.True(shown);
+        Assert.True(rerolled);
+    }
+
+    [Fact]
     public void change_rerolls_once_when_more_than_nine_are_learned()
     {
         Choose(1, 1, 2, 3);
@@ -175,7 +190,9 @@ public class jobs
         Assert.Equal(new[] { "1", "2", "3" }, Items(fighting + "list"));
         Reply("1");
         Assert.Equal("HP:110/120", Text(fighting + "Panel/Slider_monster/hp"));
+        Assert.Equal(0.92f, Bar("monster"), 3);
         Assert.Equal(1, fight.Current_round);
+        Assert.Equal("剩余3回合", Text(fighting + "RoundText"));
         Assert.Equal(new[] { "2", "3", "4" }, Items(fighting + "list"));
         Assert.Equal(65, fight.Hp_self);
 
@@ -193,6 +210,7 @@ public class jobs
         Reply("1", "2", "3", "0");
         Assert.Equal(0, fight.Hp_self);
         Assert.Null(Find(fighting));
+        Assert.Equal(-88, player_data.Player_data_instance.Face);
         Assert.Equal("气势完全被压下去了，让父母很没面子！", Text("TipsManager/Text"));
         Assert.Equal("气势完全被压下去了，让父母很没面子！", Text("emailbox/mail(Clone)"));
 
@@ -203,13 +221,22 @@ public class jobs
         Assert.Equal("对方完全被你们一家的逼格镇住了！大有面子！", Text("TipsManager/Text"));
         Assert.Equal("对方完全被你们一家的逼格镇住了！大有面子！", Text("emailbox/mail(Clone)"));
 
+        Fight(2, 1, 2, 3, 4, 5);
+        Reply("1", "2", "3", "4", "5");
+        Assert.Equal(50, player_data.Player_data_instance.Face);
+        Assert.Equal("对方完全被你们一家的逼格镇住了！大有面子！", Text("TipsManager/Text"));
+        Assert.Null(Find("UIManager/reward(Clone)"));
+
         Fight(2, 1, 2, 3);
         StringWriter output = Capture();
+        var errors = new StringWriter();
+        Console.SetError(errors);
         Reply("1", "2", "3", "0", "0");
         Assert.Null(Find(fighting));
         Assert.Equal(22, player_data.Player_data_instance.Face);
         Assert.Equal(new[] { "看来对方也不过如此", "22", "face" }, new[] { "Text", "value", "kind" }.Select(t => Text("UIManager/reward(Clone)/" + t)));
         Assert.EndsWith("audio: main", output.ToString().Trim());
+        Assert.DoesNotContain("Exception", errors.ToString());
         Reply("ok");
         Assert.Null(Find("UIManager/reward(Clone)"));
 
