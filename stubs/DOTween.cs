@@ -10,13 +10,13 @@ namespace DG.Tweening
 
     public enum ScrambleMode { None }
 
-    public class Tween
+    public abstract class Tween
     {
         internal TweenCallback onComplete;
         internal readonly int born = Engine.frame;
 
-        internal virtual bool Dead => false;
-        internal virtual bool Step(float dt) => Complete();
+        internal abstract bool Dead { get; }
+        internal abstract bool Step(float dt);
 
         protected bool Complete()
         {
