@@ -18,16 +18,16 @@ public class opening : MonoBehaviour
     void Start()
     {
         // Four chained two-second fades, so the splash destroys itself after eight seconds.
-        Tweener tween = transform.Find("1").GetComponent<Image>().DOFade(1,2).OnComplete(() => 
+        transform.Find("1").GetComponent<Image>().DOFade(1,2).OnComplete(() => 
         {
             
             transform.Find("2").gameObject.SetActive(false);
-            Tweener tween2 = transform.Find("1").GetComponent<Image>().DOFade(0, 2).OnComplete(() =>
+            transform.Find("1").GetComponent<Image>().DOFade(0, 2).OnComplete(() =>
             {
                 transform.Find("2").gameObject.SetActive(true);
-                Tweener tween3 =transform.Find("2").gameObject.GetComponent<Image>().DOFade(1, 2).OnComplete(() =>
+                transform.Find("2").gameObject.GetComponent<Image>().DOFade(1, 2).OnComplete(() =>
                 {
-                    Tweener tween4 = transform.Find("2").gameObject.GetComponent<Image>().DOFade(0, 2).OnComplete(() =>
+                    transform.Find("2").gameObject.GetComponent<Image>().DOFade(0, 2).OnComplete(() =>
                     {
                         Destroy(gameObject);
                     });

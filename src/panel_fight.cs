@@ -210,11 +210,11 @@ public class panel_fight : MonoBehaviour
             text_monster.SetActive(true);
             Image_me.SetActive(true);
             Image_me.GetComponent<Image>().sprite = MefaceSprite;
-            Tweener myHeadTweener = Image_me.transform.DOShakeScale(0.2f, new Vector3(1.1f, 1.1f, 0), 10, 90, true);
+            Image_me.transform.DOShakeScale(0.2f, new Vector3(1.1f, 1.1f, 0), 10, 90, true);
             Image_monster.SetActive(true);
             Image_monster.GetComponent<Image>().sprite = Resources.Load("UI/headSculpture/" + head, typeof(Sprite)) as Sprite;
             print("face head is:" + face);
-            Tweener otherHeadTweener = Image_monster.transform.DOShakeScale(0.2f, new Vector3(1.1f, 1.1f, 0), 10, 90, true);
+            Image_monster.transform.DOShakeScale(0.2f, new Vector3(1.1f, 1.1f, 0), 10, 90, true);
 
             mSlider.gameObject.SetActive(true);
             otherSlider.gameObject.SetActive(true);
@@ -423,7 +423,7 @@ public class panel_fight : MonoBehaviour
             if (id != 0)
             {
                 PlayAttackAnim(1);
-                Tweener imageTweenerCore = this.gameObject.transform.Find("Panel").transform.Find("Image_monster").transform.DOShakePosition(0.5f, new Vector3(0, 20, 0), 10, 90, false, true);
+                this.gameObject.transform.Find("Panel").transform.Find("Image_monster").transform.DOShakePosition(0.5f, new Vector3(0, 20, 0), 10, 90, false, true);
             }
 
         })     ;
