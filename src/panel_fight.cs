@@ -139,7 +139,7 @@ public class panel_fight : MonoBehaviour
         this.face = mXmlData.GetInt("face");
         this.head = mXmlData.GetString("head");
         this.scene = mXmlData.GetString("scene");
-        intro = mXmlData.GetString("intro").ToString();
+        intro = mXmlData.GetString("intro");
         // Data keys are numbered from 1 and the arrays from 0, so i = 1 fills index 0.
         for (var i = 1; i <= 5; i++)
         {
@@ -165,7 +165,7 @@ public class panel_fight : MonoBehaviour
         SpineintroGameObject = Instantiate(SpineintroGameObject, transform.position, Quaternion.identity, transform);
         SpineintroGameObject.transform.SetSiblingIndex(1);
         // The intro sits at index 1, just above the "Image" background at index 0.
-        base.transform.Find("Image").transform.SetAsFirstSibling();
+        transform.Find("Image").transform.SetAsFirstSibling();
 
         mSkeletonGraphic = SpineintroGameObject.GetComponent<SkeletonGraphic>();
         mSkeletonGraphic.Skeleton.SetToSetupPose();
@@ -280,7 +280,7 @@ public class panel_fight : MonoBehaviour
      var fight_speak =   Instantiate(fight_speak_monster, gameObject.transform.Find("Panel"),false);
         fight_speak.GetComponent<Image>().sprite = MonsterdiglogueList[face];
         fight_speak.transform.Find("Text").GetComponent<Text>().text = string.Empty;
-        string text = desc[round].ToString().Replace("\\n", "\n");
+        string text = desc[round].Replace("\\n", "\n");
         var sequence = DOTween.Sequence();
 
         // Damage is computed before the text types out and is clamped at 0. For example, Hp_self
@@ -355,7 +355,6 @@ public class panel_fight : MonoBehaviour
     /// </summary>
     public void choose_attack(int id)
     {
-        trick atrick = new trick();
         int     num = 0;
         for (int i = 0; i < this.finalList.Count; i++)
         {
@@ -385,7 +384,7 @@ public class panel_fight : MonoBehaviour
         fight_speak.transform.Find("Text").GetComponent<Text>().text = string.Empty;
 
       
-        XmlData aXmlData = default(XmlData);
+        XmlData aXmlData = null;
         string texts = string.Empty;
         if (id == 0)
         {

@@ -152,7 +152,7 @@ public class panel_fight_choose : MonoBehaviour
                 aGameObject.transform.DOScaleY(0, 0.5f).OnComplete(() => {
                     print("444");
                     aGameObject.transform.Find("Text").GetComponent<Text>().text = name;
-                    aGameObject.transform.Find("value").GetComponent<Text>().text = attack.ToString();
+                    aGameObject.transform.Find("value").GetComponent<Text>().text = attack;
                         change_image(aGameObject.GetComponent<Image>(), finalTrick);
                         print("444");
                     aGameObject.transform.DOScaleY(1, 0.5f);
