@@ -173,21 +173,21 @@ public class panel_fight : MonoBehaviour
         // bars, and only then starts round one.
         mSkeletonGraphic.AnimationState.Complete += (Spine.TrackEntry trackEntry) =>
         {
-            GameObject otherHead = new GameObject();
-            otherHead.transform.SetParent(gameObject.transform);
-            otherHead.AddComponent<Image>();
-            otherHead.GetComponent<Image>().sprite = MefaceSprite;
-            // The portraits start off-screen in world space and slide to -400 and +400 in local X
-            // over 0.5 s.
-            otherHead.transform.position = new Vector3(-1200, 540, 0);
-            otherHead.transform.DOLocalMoveX(-400, 0.5f);
-
             GameObject myHead = new GameObject();
             myHead.transform.SetParent(gameObject.transform);
             myHead.AddComponent<Image>();
-            myHead.GetComponent<Image>().sprite = MonsterFaceSprites[face];
-            myHead.transform.position = new Vector3(2200, 540, 0);
-            myHead.transform.DOLocalMoveX(400, 0.5f);
+            myHead.GetComponent<Image>().sprite = MefaceSprite;
+            // The portraits start off-screen in world space and slide to -400 and +400 in local X
+            // over 0.5 s.
+            myHead.transform.position = new Vector3(-1200, 540, 0);
+            myHead.transform.DOLocalMoveX(-400, 0.5f);
+
+            GameObject otherHead = new GameObject();
+            otherHead.transform.SetParent(gameObject.transform);
+            otherHead.AddComponent<Image>();
+            otherHead.GetComponent<Image>().sprite = MonsterFaceSprites[face];
+            otherHead.transform.position = new Vector3(2200, 540, 0);
+            otherHead.transform.DOLocalMoveX(400, 0.5f);
 
             transform.Find("Panel").gameObject.SetActive(true);
             GameObject Image_me = transform.Find("Panel").Find("Image_me").gameObject;
